@@ -1,0 +1,6 @@
+using System;
+
+public sealed class MonoPInvokeCallbackAttribute : System.Attribute
+{
+    public MonoPInvokeCallbackAttribute(Type type) { }
+}
