@@ -209,7 +209,7 @@ public class Game_Manager : MonoBehaviour
                         }
                     }
                     // Moves the shown value 5% of the remaining gap each frame, so it gets close
-                    // to the target but only finishes through the checks below.
+                    // to the target; the checks below finish once the shown (rounded) value reaches it.
                     m_CurrentMMR = Mathf.Lerp(m_CurrentMMR, (float)m_TargetMMR, 0.05f);
                 }
 
@@ -221,7 +221,7 @@ public class Game_Manager : MonoBehaviour
                     m_GameUI.m_MMRFormulaText.text = "S-Lit : " + m_CurrentMMR.ToString("00");
 
                     //MMR Calculation is Complete
-                    if (!m_Calculate && m_CurrentMMR >= m_TargetMMR)
+                    if (!m_Calculate && Mathf.Round(m_CurrentMMR) >= m_TargetMMR)
                     {
                         m_CurrentMMR = m_TargetMMR;
                         m_Calculate = true;
@@ -233,7 +233,7 @@ public class Game_Manager : MonoBehaviour
                     m_GameUI.m_MMRFormulaText.text = "S-Lit : " + m_CurrentMMR.ToString("00");
 
                     //MMR Calculation is Complete
-                    if (!m_Calculate && m_CurrentMMR <= m_TargetMMR)
+                    if (!m_Calculate && Mathf.Round(m_CurrentMMR) <= m_TargetMMR)
                     {
                         //If Game is Lost, We will use Protection or Not
                         m_CurrentMMR = m_TargetMMR;
