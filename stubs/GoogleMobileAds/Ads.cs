@@ -43,16 +43,14 @@ namespace GoogleMobileAds.Api
         public string Message { get; set; }
     }
 
-    public class InterstitialAd
+    // What both ad kinds share: loading by ad unit id, and being used up when shown.
+    public class Ad
     {
-        readonly string id;
-        bool loaded;
+        protected bool loaded;
         public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-        public InterstitialAd(string adUnitId) { id = adUnitId; }
-
-        public void LoadAd(AdRequest request)
+        protected void Load(string id)
         {
             MobileAds.Load(id, () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
                 m => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = m }));
@@ -64,37 +62,28 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) return;
             loaded = false;
-            Engine.Later(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+            Engine.Later(() => { Pay(); OnAdClosed?.Invoke(this, EventArgs.Empty); });
         }
+
+        protected virtual void Pay() { }
     }
 
-    public class RewardBasedVideoAd
+    public class InterstitialAd : Ad
+    {
+        readonly string id;
+        public InterstitialAd(string adUnitId) { id = adUnitId; }
+        public void LoadAd(AdRequest request) { Load(id); }
+    }
+
+    public class RewardBasedVideoAd : Ad
     {
         public static RewardBasedVideoAd Instance { get; internal set; } = new RewardBasedVideoAd();
-        bool loaded;
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
 
         internal RewardBasedVideoAd() { }
 
-        public void LoadAd(AdRequest request, string adUnitId)
-        {
-            MobileAds.Load(adUnitId, () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
-                m => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = m }));
-        }
+        public void LoadAd(AdRequest request, string adUnitId) { Load(adUnitId); }
 
-        public bool IsLoaded() { return loaded; }
-
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            Engine.Later(() =>
-            {
-                OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
-                OnAdClosed?.Invoke(this, EventArgs.Empty);
-            });
-        }
+        protected override void Pay() { OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 }); }
     }
 }
