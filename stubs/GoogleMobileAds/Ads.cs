@@ -7,7 +7,7 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
-        static bool ready;
+        internal static bool ready;
 
         public static void Initialize(string appId) { ready = true; }
 
@@ -15,12 +15,6 @@ namespace GoogleMobileAds.Api
         {
             ready = false;
             RewardBasedVideoAd.Instance = new RewardBasedVideoAd();
-        }
-
-        internal static void Load(string id, Action loaded, Action<string> failed)
-        {
-            string why = !ready ? "SDK not initialised" : Regex.IsMatch(id ?? "", @"^ca-app-pub-\d+/\d+$") ? null : "Bad ad unit id: " + id;
-            Engine.Later(() => { if (why == null) loaded(); else failed(why); });
         }
     }
 
@@ -52,8 +46,12 @@ namespace GoogleMobileAds.Api
 
         protected void Load(string id)
         {
-            MobileAds.Load(id, () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
-                m => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = m }));
+            string why = !MobileAds.ready ? "SDK not initialised" : Regex.IsMatch(id ?? "", @"^ca-app-pub-\d+/\d+$") ? null : "Bad ad unit id: " + id;
+            Engine.Later(() =>
+            {
+                if (why != null) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = why });
+                else { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
+            });
         }
 
         public bool IsLoaded() { return loaded; }

@@ -51,7 +51,7 @@ namespace UnityEngine
             Time.time += p_DeltaTime;
             List<Action> l_Due = s_Later;
             s_Later = new List<Action>();
-            List<Component> l_Live = s_Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_Components).ToList();
+            List<Component> l_Live = f_LiveComponents();
             foreach (Component c in l_Live.Where(c => !c.m_Started && c.gameObject.activeInHierarchy))
             {
                 c.m_Started = true;
@@ -80,9 +80,10 @@ namespace UnityEngine
 
         public static void Quit()
         {
-            foreach (Component c in s_Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_Components).ToList())
-                Send(c, "OnApplicationQuit");
+            foreach (Component c in f_LiveComponents()) Send(c, "OnApplicationQuit");
         }
+
+        private static List<Component> f_LiveComponents() => s_Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_Components).ToList();
 
         internal static void Awaken(GameObject p_Object)
         {
