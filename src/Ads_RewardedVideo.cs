@@ -108,6 +108,16 @@ public class Ads_RewardedVideo : MonoBehaviour
         m_RewardedVideoAd.LoadAd(m_AdRequest, m_RewardedVideoID);
     }
 
+    //Unsubscribing from the shared ad when the scene is unloaded
+    void OnDestroy()
+    {
+        m_RewardedVideoAd.OnAdRewarded -= f_ClaimReward;
+        m_RewardedVideoAd.OnAdClosed -= f_ReloadAd;
+        m_RewardedVideoAd.OnAdLoaded -= f_VideoLoaded;
+        m_RewardedVideoAd.OnAdFailedToLoad -= f_VideoFailLoaded;
+        m_RewardedVideoAd.OnAdClosed -= f_VideoClosed;
+    }
+
     //New Rewarded Video Handler
     public void f_LoadRewardedVideo()
     {

@@ -180,13 +180,17 @@ public class JobTests
     [Fact]
     public void J10_DoubleVideoSpendsATicketAndJoinsTheMatch()
     {
-        Play.SignIn();
+        Play.BotMatch();
+        Play.Lose();
+        Play.Click("Retry");
+        Play.Seconds(2);
+        float l_Energy = Play.PlayFab.m_PlayfabData.m_Energy, l_SLitWinning = Play.PlayFab.m_PlayfabData.m_SLitWinning;
         Play.Click("Play");
         Play.Click("WatchDouble");
         Play.Seconds(1);
         Assert.True(Play.Game.m_GameStatus.m_DoubleMMR);
-        Assert.Equal(4, Play.PlayFab.m_PlayfabData.m_SLitWinning);
-        Assert.Equal(14, Play.PlayFab.m_PlayfabData.m_Energy);
+        Assert.Equal(l_SLitWinning - 1, Play.PlayFab.m_PlayfabData.m_SLitWinning);
+        Assert.Equal(l_Energy - 1, Play.PlayFab.m_PlayfabData.m_Energy);
         Assert.NotNull(PhotonNetwork.CurrentRoom);
     }
 

@@ -34,8 +34,10 @@ namespace UnityEngine
             Random.InitState(0);
         }
 
+        // The scene that it replaces is unloaded first: its scripts get OnDestroy.
         public static void LoadScene(int p_Index)
         {
+            foreach (Component c in s_Objects.SelectMany(g => g.m_Components).Where(c => c.m_Awake).ToList()) Send(c, "OnDestroy");
             s_Objects = new List<GameObject>();
             s_Touching.Clear();
             s_Building = true;
