@@ -45,6 +45,11 @@ public static class Program
                 case "opponent":
                     PhotonServer.OpponentJoins(l_Rest, new Hashtable { ["MMR"] = 100, ["Intensity"] = "10", ["Penghalang"] = "(0, 0, 0, 1)", ["Score"] = "0.00" });
                     break;
+                case "chat":
+                    string[] l_Message = l_Rest.Split(' ', 3);
+                    if (l_Message.Length < 3) goto default;
+                    UnityEngine.Object.FindObjectOfType<ChatGui>().chatClient.Deliver(l_Message[0], l_Message[1], l_Message[2]);
+                    break;
                 case "opponent-leaves":
                     PhotonServer.OpponentLeaves();
                     break;
@@ -54,7 +59,7 @@ public static class Program
                         Console.WriteLine(l_Text.name + ": " + l_Text.text.Replace("\n", " | "));
                     break;
                 default:
-                    Console.WriteLine("commands: click NAME, type NAME TEXT, point X Y, wait SECONDS, opponent NAME, opponent-leaves, show, quit");
+                    Console.WriteLine("commands: click NAME, type NAME TEXT, point X Y, wait SECONDS, opponent NAME, opponent-leaves, chat CHANNEL SENDER TEXT, show, quit");
                     break;
             }
             Engine.Step(c_Frame);

@@ -161,6 +161,7 @@ public static class Scene0
         l_Chat.CurrentChannelText = f_Make("ChatText", l_Chat.gameObject).AddComponent<Text>();
         var l_Selector = f_Make("ChannelSelector", null).AddComponent<ChannelSelector>();
         f_Make("ChannelLabel", l_Selector.gameObject).AddComponent<Text>();
+        l_Selector.SetChannel("Global");
         f_Make("ChatAppIdWarning", null).AddComponent<ChatAppIdCheckerUI>().Description = f_Make("ChatAppIdText", null).AddComponent<Text>();
     }
 

@@ -327,7 +327,6 @@ public class JobTests
     public void J18_ChannelSelectorShowsItsChannel()
     {
         Play.Boot();
-        Object.FindObjectOfType<ChannelSelector>().SetChannel("Global");
         Assert.Equal("Global", GameObject.Find("ChannelLabel").GetComponent<Text>().text);
         Object.FindObjectOfType<ChatGui>().chatClient.Deliver("Global", "Ann", "hi");
         Play.Click("ChannelSelector");
