@@ -57,6 +57,7 @@ public static class Program
                     foreach (var l_Text in UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>().Select(t => (t.name, t.text))
                         .Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Select(t => (t.name, t.text))).Where(t => t.text != ""))
                         Console.WriteLine(l_Text.name + ": " + l_Text.text.Replace("\n", " | "));
+                    f_ShowScreen();
                     break;
                 default:
                     Console.WriteLine("commands: click NAME, type NAME TEXT, point X Y, wait SECONDS, opponent NAME, opponent-leaves, chat CHANNEL SENDER TEXT, show, quit");
@@ -65,6 +66,27 @@ public static class Program
             Engine.Step(c_Frame);
         }
         Engine.Quit();
+    }
+
+    // The stand-in renderer's screen beside its texts: buttons, lives, what flies at the fire, the paddle, images and the blinder.
+    private static void f_ShowScreen()
+    {
+        Console.WriteLine("buttons: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Select(b => b.name + (b.interactable ? "" : " (not interactable)"))));
+        foreach (GameObject l_Dots in new[] { GameObject.Find("Life"), GameObject.Find("EnemyLife") }.Where(g => g != null))
+            Console.WriteLine(l_Dots.name + ": " + Enumerable.Range(0, l_Dots.transform.childCount).Count(i => l_Dots.transform.GetChild(i).gameObject.activeSelf));
+        Transform l_Spawner = UnityEngine.Object.FindObjectOfType<Obstacle_Manager>()?.transform;
+        for (int i = 0; i < (l_Spawner?.childCount ?? 0); i++) f_ShowPosition(l_Spawner.GetChild(i).gameObject);
+        f_ShowPosition(GameObject.Find("Paddle"));
+        foreach (UnityEngine.UI.Image l_Image in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Image>())
+            Console.WriteLine(l_Image.name + ": " + l_Image.sprite?.name);
+        if (GameObject.Find("Blinder") != null) Console.WriteLine("Blinder: up");
+    }
+
+    private static void f_ShowPosition(GameObject p_Object)
+    {
+        if (p_Object == null || !p_Object.activeInHierarchy) return;
+        Vector3 l_Screen = Camera.main.WorldToScreenPoint(p_Object.transform.position);
+        Console.WriteLine(p_Object.name + " at " + Mathf.Round(l_Screen.x) + " " + Mathf.Round(l_Screen.y));
     }
 
     // A fresh game on this machine: the stand-in services' state, and the title's settings as its admin keeps them.
