@@ -26,8 +26,7 @@ public class Ads_Initialization : MonoBehaviour
         //Using Testing
         if(!m_UseTestingID)
         {
-            // Only the Android ID is ever chosen here, and the iOS field is left unread.
-            m_AppID = m_AndroidAppID;
+            m_AppID = (Application.platform == RuntimePlatform.IPhonePlayer) ? m_iOSAppID : m_AndroidAppID;
         }
         else if(m_UseTestingID)
         {

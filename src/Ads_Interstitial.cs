@@ -3,8 +3,8 @@ using GoogleMobileAds.Api;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Loads one interstitial; the handlers for a closed ad or a failed load both send the game back to
-/// scene 0.
+/// Loads one interstitial; the handler for a closed ad sends the game back to scene 0, and a failed
+/// load asks for a new one.
 /// </summary>
 public class Ads_Interstitial : MonoBehaviour
 {
@@ -32,7 +32,7 @@ public class Ads_Interstitial : MonoBehaviour
         //If using Testing ID, or Not
         if (!m_UseTestingID)
         {
-            m_InterstitialID = m_AndroidInterstitialID;
+            m_InterstitialID = (Application.platform == RuntimePlatform.IPhonePlayer) ? m_iOSInterstitialID : m_AndroidInterstitialID;
         }
         else if (m_UseTestingID)
         {
@@ -48,6 +48,11 @@ public class Ads_Interstitial : MonoBehaviour
     //General Interstitial Handler
     private void f_RequestInterstitial()
     {
+        //Destroying the previous Interstitial Object before making a new one
+        if (m_InterstitialAd != null)
+        {
+            m_InterstitialAd.Destroy();
+        }
         //Calling the Interstitial Object, with the registered ID
         m_InterstitialAd = new InterstitialAd(m_InterstitialID);
         //Making an AdRequest
@@ -92,10 +97,8 @@ public class Ads_Interstitial : MonoBehaviour
         //Re-Requests the Ads when Failed to Load
         f_RequestInterstitial();
         //Interstitial Ad Failed to Load
+        // The game goes on; f_Retry reloads scene 0 itself while no interstitial is loaded.
         Game_Manager.m_Instance.m_GameStatus.m_IsAdLoaded = 2;
-        // A failed load requests a new ad first and then reloads scene 0, so this object and its
-        // pending request go with the scene unless they are kept elsewhere.
-        SceneManager.LoadScene(0);        
     }
 
     //Ads After Closed Event Handler
@@ -107,4 +110,13 @@ public class Ads_Interstitial : MonoBehaviour
         SceneManager.LoadScene(0);
     }
     #endregion
+
+    //Destroying the Interstitial Object when the scene is unloaded
+    void OnDestroy()
+    {
+        if (m_InterstitialAd != null)
+        {
+            m_InterstitialAd.Destroy();
+        }
+    }
 }

@@ -59,7 +59,7 @@ public class Ads_RewardedVideo : MonoBehaviour
     {
         if(!m_UseTestingID)
         {
-            m_RewardedVideoID = m_AndroidRewardedID;
+            m_RewardedVideoID = (Application.platform == RuntimePlatform.IPhonePlayer) ? m_iOSRewardedID : m_AndroidRewardedID;
         }
         else if(m_UseTestingID)
         {

@@ -460,6 +460,11 @@ public class Game_Manager : MonoBehaviour
             //Calling the Interstitial Method
             Ads_Interstitial.m_Instance.f_LoadInterstitial();
         }
+        else
+        {
+            //No Interstitial to show, so going back to scene 0 at once
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        }
     }
 
     public void f_URL(string p_Address)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -47,8 +48,8 @@ public class Hand_Movement : MonoBehaviour
     }
 
     /// <summary>
-    /// Parses "(x, y, z, w)" and also accepts the text without parentheses; float.Parse uses the
-    /// current culture, so decimal commas would break the split.
+    /// Parses "(x, y, z, w)" and also accepts the text without parentheses; the numbers are read
+    /// with the invariant culture's decimal point, whatever the device's locale.
     /// </summary>
     public Quaternion StringToQuaternion(string sQuaternion)
     {
@@ -62,10 +63,10 @@ public class Hand_Movement : MonoBehaviour
         m_TemporaryArray = sQuaternion.Split(','); //x, y, z, w
 
         //Converting from Array to Quaternion
-        m_TemporaryQuaternion.x = float.Parse(m_TemporaryArray[0]);
-        m_TemporaryQuaternion.y = float.Parse(m_TemporaryArray[1]);
-        m_TemporaryQuaternion.z = float.Parse(m_TemporaryArray[2]);
-        m_TemporaryQuaternion.w = float.Parse(m_TemporaryArray[3]);
+        m_TemporaryQuaternion.x = float.Parse(m_TemporaryArray[0], CultureInfo.InvariantCulture);
+        m_TemporaryQuaternion.y = float.Parse(m_TemporaryArray[1], CultureInfo.InvariantCulture);
+        m_TemporaryQuaternion.z = float.Parse(m_TemporaryArray[2], CultureInfo.InvariantCulture);
+        m_TemporaryQuaternion.w = float.Parse(m_TemporaryArray[3], CultureInfo.InvariantCulture);
 
         return m_TemporaryQuaternion;
     }

@@ -135,7 +135,7 @@ public class Obstacle_Manager : MonoBehaviourPunCallbacks
         else
         {
             //Top or Below of the Screen
-            m_TemporaryInstanstiate.transform.localPosition = f_GettingSpawnPosition(Random.Range(m_ObjectsData.m_MinBound.x, m_ObjectsData.m_MaxBound.x), m_ObjectsData.m_MaxBound.y);
+            m_TemporaryInstanstiate.transform.localPosition = f_GettingSpawnPosition(Random.Range(m_ObjectsData.m_MinBound.x, m_ObjectsData.m_MaxBound.x), (Random.Range(0, 2) == 0) ? m_ObjectsData.m_MaxBound.y : m_ObjectsData.m_MinBound.y);
         }
 
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Photon.Pun;
 using Photon.Realtime;
@@ -243,7 +244,6 @@ public class Photon_GameManager : MonoBehaviourPunCallbacks, IPunObservable
     public override void OnJoinRandomFailed(short returnCode, string message)
     {
         PhotonNetwork.CreateRoom(null, new RoomOptions { MaxPlayers = m_PhotonData.m_MaxPlayer });
-        PhotonNetwork.JoinRandomRoom();
     }
 
     public override void OnJoinedRoom()
@@ -251,7 +251,7 @@ public class Photon_GameManager : MonoBehaviourPunCallbacks, IPunObservable
         m_PhotonData.m_SurvivalSecondsMulti = new Hashtable();
         m_PhotonData.m_SurvivalSecondsMulti.Add("Score", Game_Manager.m_Instance.m_GameStatus.m_SurvivingSeconds.ToString("0.00"));
         m_PhotonData.m_SurvivalSecondsMulti.Add("MMR", Game_Manager.m_Instance.m_GameStatus.m_MMR);
-        m_PhotonData.m_SurvivalSecondsMulti.Add("Intensity", Game_Manager.m_Instance.m_GameStatus.m_Life.range.ToString());
+        m_PhotonData.m_SurvivalSecondsMulti.Add("Intensity", Game_Manager.m_Instance.m_GameStatus.m_Life.range.ToString(CultureInfo.InvariantCulture));
         m_PhotonData.m_SurvivalSecondsMulti.Add("Penghalang", Hand_Movement.m_Instance.f_GetRotation().ToString());
         PhotonNetwork.LocalPlayer.SetCustomProperties(m_PhotonData.m_SurvivalSecondsMulti);
 
@@ -275,7 +275,6 @@ public class Photon_GameManager : MonoBehaviourPunCallbacks, IPunObservable
     public override void OnJoinRoomFailed(short returnCode, string message)
     {
         PhotonNetwork.CreateRoom(m_PhotonTexts.m_RoomName.text, new RoomOptions { MaxPlayers = m_PhotonData.m_MaxPlayer, IsVisible = false });
-        PhotonNetwork.JoinRoom(m_PhotonTexts.m_RoomName.text);
     }
 
     #region GamePlay
@@ -374,7 +373,7 @@ public class Photon_GameManager : MonoBehaviourPunCallbacks, IPunObservable
     public void f_UpdatingHashtable()
     {
         m_PhotonData.m_SurvivalSecondsMulti["Score"] = Game_Manager.m_Instance.m_GameStatus.m_SurvivingSeconds.ToString("0.00");
-        m_PhotonData.m_SurvivalSecondsMulti["Intensity"] = Game_Manager.m_Instance.m_GameStatus.m_Life.range.ToString();
+        m_PhotonData.m_SurvivalSecondsMulti["Intensity"] = Game_Manager.m_Instance.m_GameStatus.m_Life.range.ToString(CultureInfo.InvariantCulture);
         m_PhotonData.m_SurvivalSecondsMulti["Penghalang"] = Hand_Movement.m_Instance.f_GetRotation().ToString();
         PhotonNetwork.LocalPlayer.SetCustomProperties(m_PhotonData.m_SurvivalSecondsMulti);
     }
@@ -389,7 +388,7 @@ public class Photon_GameManager : MonoBehaviourPunCallbacks, IPunObservable
     {
         m_PhotonTexts.m_VersusNames2.text = PhotonNetwork.PlayerList[p_Index].NickName;
         m_PhotonTexts.m_MMR2.text = "S-Lit " + PhotonNetwork.PlayerList[p_Index].CustomProperties["MMR"].ToString();
-        m_PhotonEnemys.m_EnemyLight.range = float.Parse(PhotonNetwork.PlayerList[p_Index].CustomProperties["Intensity"].ToString()) / 10;
+        m_PhotonEnemys.m_EnemyLight.range = float.Parse(PhotonNetwork.PlayerList[p_Index].CustomProperties["Intensity"].ToString(), CultureInfo.InvariantCulture) / 10;
         m_PhotonEnemys.m_EnemyFireSize.transform.localScale = f_AssignToVector3(m_PhotonEnemys.m_EnemyLight.range * 7);
         m_PhotonEnemys.m_EnemyParticleSize.transform.localScale = f_AssignToVector3(m_PhotonEnemys.m_EnemyLight.range / 10);
 
@@ -447,7 +446,7 @@ public class Photon_GameManager : MonoBehaviourPunCallbacks, IPunObservable
 
     public void OnApplicationQuit()
     {
-        if (m_PhotonData.m_CountDownTime < 6)
+        if (m_PhotonData.m_CountDownTime < 6 && !Game_Manager.m_Instance.m_GameStatus.m_GameFinished)
         {
             Debug.Log("TEST QUIT");
             Game_Manager.m_Instance.m_GameStatus.m_MMR -= 15;

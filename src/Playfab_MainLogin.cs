@@ -116,6 +116,8 @@ public class Playfab_MainLogin : MonoBehaviour
             else if (m_PlayfabData.m_GameVersion != m_GameUI.m_VersionText.text)
             {
                 Application.OpenURL("market://details?id=com.MelnoMex.KeepTheFire");
+                //Opened once: the check waits until PlayFab is done again
+                m_PlayfabData.m_PlayFabDone = false;
             }
         }
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Photon.Chat;
 using Photon.Pun;
@@ -115,7 +116,8 @@ public class JobTests
         Engine.Step(Program.c_Frame);
         Assert.Equal(1.5f, GameObject.Find("Paddle").transform.position.y, 3);
 
-        Play.Game.m_GameStatus.m_MaxObjects = 0;
+        Play.Game.m_GameStatus.m_MaxObjects = Play.Game.m_GameStatus.m_MaxPowerup = 0;
+        foreach (Transform t in Enumerable.Range(0, l_Obstacles.transform.childCount).Select(l_Obstacles.transform.GetChild)) t.gameObject.SetActive(false);
         l_Wind.gameObject.SetActive(true);
         l_Wind.position = new Vector3(0, 4, 0);
         Play.Seconds(4);
@@ -234,28 +236,31 @@ public class JobTests
     [Fact]
     public void J13_SecondDeviceDrawsTheOpponentAndItsLeavingWins()
     {
+        CultureInfo l_Culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Play.SignIn();
         Play.Click("Play");
         Play.Click("JustPlay");
         Play.Seconds(1);
-        PhotonServer.OpponentJoins("Rival", Play.Rival("5"));
+        PhotonServer.OpponentJoins("Rival", Play.Rival("4.5"));
         Play.Seconds(1);
         Assert.False(PhotonNetwork.CurrentRoom.IsOpen);
         Assert.Equal(new[] { "Tester", "S-Lit 100", "Rival", "S-Lit 120" }, new[] { "VersusName1", "VersusSLit1", "VersusName2", "VersusSLit2" }.Select(Play.Text));
         var l_Enemy = Play.Photon.m_PhotonEnemys;
-        Assert.Equal(0.5f, l_Enemy.m_EnemyLight.range);
+        Assert.Equal(0.45f, l_Enemy.m_EnemyLight.range);
         Assert.Equal(5, Enumerable.Range(0, 10).Count(i => l_Enemy.m_EnemyFireLit.transform.GetChild(i).gameObject.activeSelf));
         Assert.Equal(0.5f, l_Enemy.m_EnemyPaddle.transform.rotation.z);
         Play.Seconds(10);
         Assert.True(Play.Game.m_GameStatus.m_GameStarting);
-        Play.Game.m_GameStatus.m_Life.range = 7;
+        Play.Game.m_GameStatus.m_Life.range = 7.5f;
         Engine.Step(Program.c_Frame);
-        Assert.Equal("7", PhotonNetwork.LocalPlayer.CustomProperties["Intensity"]);
+        Assert.Equal("7.5", PhotonNetwork.LocalPlayer.CustomProperties["Intensity"]);
         Obstacle_Manager.m_Instance.m_GameObjects.m_Objects[3].GetComponent<Object_Movement>().f_CentreHit();
         Assert.Contains("f_SendBoon(5)", PhotonServer.SentToOthers);
         PhotonServer.OpponentLeaves();
         Play.Seconds(0.1f);
         Assert.Equal("You Win !", Play.Text("WinLose"));
+        CultureInfo.CurrentCulture = l_Culture;
     }
 
     [Fact]
@@ -321,6 +326,10 @@ public class JobTests
         Assert.Equal(85, PlayerPrefs.GetInt("PlayerMMR"));
         Engine.Step(Program.c_Frame);
         Assert.Null(PhotonNetwork.CurrentRoom);
+        Play.BotMatch();
+        Play.Lose();
+        Engine.Quit();
+        Assert.Equal(85, PlayerPrefs.GetInt("PlayerMMR"));
     }
 
     [Fact]

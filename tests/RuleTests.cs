@@ -158,7 +158,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void FailedAdsLoadGoStraightToTheMatchOrReloadTheScene()
+    public void FailedAdsLoadGoStraightToTheMatchRetryReloadsAndIOSTakesItsOwnIds()
     {
         Program.f_SetUpTitle();
         Engine.LoadScene(0);
@@ -178,6 +178,16 @@ public class RuleTests
         Ads_Interstitial.m_Instance.f_RegisterIntersitial();
         Play.Seconds(0.1f);
         Assert.Equal(2, l_Old.m_GameStatus.m_IsAdLoaded);
+        Assert.Same(l_Old, Play.Game);
+
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Ads_Interstitial.m_Instance.m_iOSInterstitialID = "ca-app-pub-1/2";
+        Ads_Interstitial.m_Instance.f_RegisterIntersitial();
+        Play.Seconds(0.1f);
+        Assert.Equal(1, l_Old.m_GameStatus.m_IsAdLoaded);
+        l_Old.m_GameStatus.m_IsAdLoaded = 2;
+        l_Old.f_Retry();
+        Play.Seconds(0.1f);
         Assert.NotSame(l_Old, Play.Game);
     }
 }

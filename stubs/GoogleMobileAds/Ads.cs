@@ -40,7 +40,7 @@ namespace GoogleMobileAds.Api
     // What both ad kinds share: loading by ad unit id, and being used up when shown.
     public class Ad
     {
-        protected bool loaded;
+        protected bool loaded, destroyed;
         public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
@@ -49,12 +49,16 @@ namespace GoogleMobileAds.Api
             string why = !MobileAds.ready ? "SDK not initialised" : Regex.IsMatch(id ?? "", @"^ca-app-pub-\d+/\d+$") ? null : "Bad ad unit id: " + id;
             Engine.Later(() =>
             {
+                if (destroyed) return;
                 if (why != null) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = why });
                 else { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
             });
         }
 
         public bool IsLoaded() { return loaded; }
+
+        // A destroyed ad answers nothing more and can't be shown.
+        public void Destroy() { destroyed = true; loaded = false; }
 
         public void Show()
         {

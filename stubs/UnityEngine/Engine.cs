@@ -30,6 +30,7 @@ namespace UnityEngine
             s_PendingScene = null;
             Time.time = 0;
             Input.mousePosition = default;
+            Application.platform = RuntimePlatform.Android;
             PlayerPrefs.DeleteAll();
             Random.InitState(0);
         }

@@ -21,8 +21,12 @@ namespace UnityEngine
         public static void LogError(object p_Message) => Console.WriteLine("Error: " + p_Message);
     }
 
+    public enum RuntimePlatform { Android, IPhonePlayer }
+
     public static class Application
     {
+        // The device the game runs on: Android unless the host or a test says otherwise.
+        public static RuntimePlatform platform;
         public static void OpenURL(string p_Url) => Console.WriteLine("OpenURL: " + p_Url);
     }
 
