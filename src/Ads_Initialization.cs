@@ -37,7 +37,7 @@ public class Ads_Initialization : MonoBehaviour
         MobileAds.Initialize(m_AppID);
 
         //Registering Interstitial Slot
-        Ads_Interstitial.m_Instance.f_RegisterIntersitial();
+        Ads_Interstitial.m_Instance.f_RegisterInterstitial();
 
         //Registering Rewarded Video Slot
         Ads_RewardedVideo.m_Instance.f_RegisterRewardedVideo();

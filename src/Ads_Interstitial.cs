@@ -27,7 +27,7 @@ public class Ads_Interstitial : MonoBehaviour
         m_Instance = this;
     }
 
-    public void f_RegisterIntersitial()
+    public void f_RegisterInterstitial()
     {
         //If using Testing ID, or Not
         if (!m_UseTestingID)

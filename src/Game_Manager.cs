@@ -129,7 +129,7 @@ public class Game_Manager : MonoBehaviour
                 f_SurvivingCounter();
                 f_LevelCurving();
 
-                //0 - 7 is All the Class 
+                //Every Boon
                 for (int i = 0; i < m_GameBoons.Length; i++)
                 {
                     //All the Method that Dealing with the Power Ups
@@ -210,7 +210,7 @@ public class Game_Manager : MonoBehaviour
                     }
                     // Moves the shown value 5% of the remaining gap each frame, so it gets close
                     // to the target; the checks below finish once the shown (rounded) value reaches it.
-                    m_CurrentMMR = Mathf.Lerp(m_CurrentMMR, (float)m_TargetMMR, 0.05f);
+                    m_CurrentMMR = Mathf.Lerp(m_CurrentMMR, m_TargetMMR, 0.05f);
                 }
 
                 //MMR Formula
@@ -323,7 +323,7 @@ public class Game_Manager : MonoBehaviour
         m_GameUI.m_MMRAnimation.Play("Protection Lit");
         // Applies the refund, for example a loss at 85 goes back to 100.
         m_GameStatus.m_MMR = (int)m_TargetMMR;
-        m_CurrentMMR = Mathf.Lerp(m_CurrentMMR, (float)m_TargetMMR, 0.05f);
+        m_CurrentMMR = Mathf.Lerp(m_CurrentMMR, m_TargetMMR, 0.05f);
 
         m_GameUI.m_MMRFormulaText.text = "S-Lit : " + m_CurrentMMR.ToString("00");
     }
@@ -472,9 +472,9 @@ public class Game_Manager : MonoBehaviour
         Application.OpenURL(p_Address);
     }
 
-    public void f_CloseGameObject(GameObject gameObject)
+    public void f_CloseGameObject(GameObject p_GameObject)
     {
-        gameObject.SetActive(false);
+        p_GameObject.SetActive(false);
     }
 
     /// <summary>

@@ -19,8 +19,8 @@ public class Obstacle_Manager : MonoBehaviourPunCallbacks
     /// integer division.
     /// </summary>
     private int m_TempMaxObjects; //To initiaze only, Not to Meddle with the Global Max Objects
-    private Object_Movement m_TemporaryClass;
-    private GameObject m_TemporaryInstanstiate;
+    private Object_Movement m_TemporaryMovement;
+    private GameObject m_TemporaryInstantiate;
     private int m_RandomBoons;
     private Vector3 m_SpawnPosition;
     private bool m_TemporaryFlag;    
@@ -103,7 +103,7 @@ public class Obstacle_Manager : MonoBehaviourPunCallbacks
             {                    
                 this.transform.GetChild(i).gameObject.SetActive(true);
 
-                m_TemporaryInstanstiate = this.transform.GetChild(i).gameObject;
+                m_TemporaryInstantiate = this.transform.GetChild(i).gameObject;
                 m_TemporaryFlag = true;
             }
         }
@@ -113,7 +113,7 @@ public class Obstacle_Manager : MonoBehaviourPunCallbacks
         {
             // A new child is created only when no inactive copy is left, so the pool grows to the
             // largest number alive at once.
-            m_TemporaryInstanstiate = Instantiate(p_CurrentObject, this.transform);
+            m_TemporaryInstantiate = Instantiate(p_CurrentObject, this.transform);
             m_TemporaryFlag = true;
         }
 
@@ -124,27 +124,27 @@ public class Obstacle_Manager : MonoBehaviourPunCallbacks
             if (Random.Range(0, 2) == 0)
             {
                 //Left Side of the Screen
-                m_TemporaryInstanstiate.transform.localPosition = f_GettingSpawnPosition(m_ObjectsData.m_MinBound.x, Random.Range(m_ObjectsData.m_MinBound.y, m_ObjectsData.m_MaxBound.y));
+                m_TemporaryInstantiate.transform.localPosition = f_GettingSpawnPosition(m_ObjectsData.m_MinBound.x, Random.Range(m_ObjectsData.m_MinBound.y, m_ObjectsData.m_MaxBound.y));
             }
             else
             {
                 //Right Side of the Screen
-                m_TemporaryInstanstiate.transform.localPosition = f_GettingSpawnPosition(m_ObjectsData.m_MaxBound.x, Random.Range(m_ObjectsData.m_MinBound.y, m_ObjectsData.m_MaxBound.y));
+                m_TemporaryInstantiate.transform.localPosition = f_GettingSpawnPosition(m_ObjectsData.m_MaxBound.x, Random.Range(m_ObjectsData.m_MinBound.y, m_ObjectsData.m_MaxBound.y));
             }
         }
         else
         {
             //Top or Below of the Screen
-            m_TemporaryInstanstiate.transform.localPosition = f_GettingSpawnPosition(Random.Range(m_ObjectsData.m_MinBound.x, m_ObjectsData.m_MaxBound.x), (Random.Range(0, 2) == 0) ? m_ObjectsData.m_MaxBound.y : m_ObjectsData.m_MinBound.y);
+            m_TemporaryInstantiate.transform.localPosition = f_GettingSpawnPosition(Random.Range(m_ObjectsData.m_MinBound.x, m_ObjectsData.m_MaxBound.x), (Random.Range(0, 2) == 0) ? m_ObjectsData.m_MaxBound.y : m_ObjectsData.m_MinBound.y);
         }
 
 
         //To Setting the Target of the Spawned Gameobject
-        m_TemporaryClass = m_TemporaryInstanstiate.GetComponent<Object_Movement>();
-        m_TemporaryClass.m_Target = m_GameObjects.m_Centre;
+        m_TemporaryMovement = m_TemporaryInstantiate.GetComponent<Object_Movement>();
+        m_TemporaryMovement.m_Target = m_GameObjects.m_Centre;
         // The upper bound of the float overload is included, so speed is between 0.01 and 0.05
         // units per frame.
-        m_TemporaryClass.m_Speed = Random.Range(0.01f, 0.05f);  //Always Change the Speed each Instantiated
+        m_TemporaryMovement.m_Speed = Random.Range(0.01f, 0.05f);  //Always Change the Speed each Instantiated
     }
 
     public Vector3 f_GettingSpawnPosition(float x, float y)
@@ -152,7 +152,7 @@ public class Obstacle_Manager : MonoBehaviourPunCallbacks
         m_SpawnPosition.x = x;
         m_SpawnPosition.y = y;
         // Keeps the object's own depth so only x and y are moved.
-        m_SpawnPosition.z = m_TemporaryInstanstiate.transform.localPosition.z;
+        m_SpawnPosition.z = m_TemporaryInstantiate.transform.localPosition.z;
 
         return m_SpawnPosition;
     }

@@ -310,11 +310,11 @@ public class Photon_GameManager : MonoBehaviourPunCallbacks, IPunObservable
         m_PhotonData.m_FriendlyMatch = true;
     }
 
-    public void f_OpeningRoom(GameObject m_Open)
+    public void f_OpeningRoom(GameObject p_Open)
     {
         if(Playfab_MainLogin.m_Instance.m_PlayfabData.m_SLitWinning > 0 && Ads_RewardedVideo.m_Instance.m_VideoAvailable)
         {
-            m_Open.SetActive(true);
+            p_Open.SetActive(true);
         }
         else
         {
@@ -399,24 +399,24 @@ public class Photon_GameManager : MonoBehaviourPunCallbacks, IPunObservable
 
     public void f_CalculateLife()
     {
-        for (int f_LifeCalculate = 0; f_LifeCalculate < 10; f_LifeCalculate++)
+        for (int i = 0; i < 10; i++)
         {
-            if (f_LifeCalculate < Mathf.CeilToInt(m_PhotonEnemys.m_EnemyLight.range * 10))
+            if (i < Mathf.CeilToInt(m_PhotonEnemys.m_EnemyLight.range * 10))
             {
-                m_PhotonEnemys.m_EnemyFireLit.transform.GetChild(f_LifeCalculate).gameObject.SetActive(true);
+                m_PhotonEnemys.m_EnemyFireLit.transform.GetChild(i).gameObject.SetActive(true);
             }
             else
             {
-                m_PhotonEnemys.m_EnemyFireLit.transform.GetChild(f_LifeCalculate).gameObject.SetActive(false);
+                m_PhotonEnemys.m_EnemyFireLit.transform.GetChild(i).gameObject.SetActive(false);
             }
         }
     }
 
-    public Vector3 f_AssignToVector3(float m_NewValue)
+    public Vector3 f_AssignToVector3(float p_NewValue)
     {
-        m_TempVector3.x = m_NewValue;
-        m_TempVector3.y = m_NewValue;
-        m_TempVector3.z = m_NewValue;
+        m_TempVector3.x = p_NewValue;
+        m_TempVector3.y = p_NewValue;
+        m_TempVector3.z = p_NewValue;
         return m_TempVector3;
     }
 

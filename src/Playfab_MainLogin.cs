@@ -54,7 +54,7 @@ public class Playfab_MainLogin : MonoBehaviour
         }
         //TestingEnergy
         m_PlayfabData.m_RechargeRate =  new float[3];
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < m_PlayfabData.m_RechargeRate.Length; i++)
         {
             m_PlayfabData.m_RechargeRate[i] = -5.0f;
         }

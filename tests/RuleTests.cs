@@ -175,14 +175,14 @@ public class RuleTests
 
         Game_Manager l_Old = Play.Game;
         Ads_Interstitial.m_Instance.m_UseTestingID = false;
-        Ads_Interstitial.m_Instance.f_RegisterIntersitial();
+        Ads_Interstitial.m_Instance.f_RegisterInterstitial();
         Play.Seconds(0.1f);
         Assert.Equal(2, l_Old.m_GameStatus.m_IsAdLoaded);
         Assert.Same(l_Old, Play.Game);
 
         Application.platform = RuntimePlatform.IPhonePlayer;
         Ads_Interstitial.m_Instance.m_iOSInterstitialID = "ca-app-pub-1/2";
-        Ads_Interstitial.m_Instance.f_RegisterIntersitial();
+        Ads_Interstitial.m_Instance.f_RegisterInterstitial();
         Play.Seconds(0.1f);
         Assert.Equal(1, l_Old.m_GameStatus.m_IsAdLoaded);
         l_Old.m_GameStatus.m_IsAdLoaded = 2;
