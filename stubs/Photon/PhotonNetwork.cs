@@ -63,8 +63,8 @@ namespace Photon.Pun
     public static class PhotonNetwork
     {
         public static ServerSettings PhotonServerSettings = new ServerSettings();
-        public static bool IsConnected => State != S.Off;
-        public static bool IsConnectedAndReady => State == S.Master || State == S.InRoom;
+        public static bool IsConnected => State != ClientState.Off;
+        public static bool IsConnectedAndReady => State == ClientState.Master || State == ClientState.InRoom;
         public static Player LocalPlayer => Local;
         public static string NickName { get => Local.NickName; set => Local.NickName = value; }
         public static Room CurrentRoom => InRoom;
@@ -74,8 +74,8 @@ namespace Photon.Pun
         public static bool ConnectUsingSettings()
         {
             if (IsConnected) return false;
-            State = S.Busy;
-            Engine.Later(() => { State = S.Master; Fire(c => c.OnConnectedToMaster()); });
+            State = ClientState.Busy;
+            Engine.Later(() => { State = ClientState.Master; Fire(c => c.OnConnectedToMaster()); });
             return true;
         }
 
@@ -86,7 +86,7 @@ namespace Photon.Pun
             {
                 if (roomName != null && Rooms.ContainsKey(roomName))
                 {
-                    State = S.Master;
+                    State = ClientState.Master;
                     Fire(c => c.OnCreateRoomFailed(32766, "A game with the specified id already exist."));
                     return;
                 }
@@ -104,7 +104,7 @@ namespace Photon.Pun
             {
                 var r = Rooms.Values.FirstOrDefault(x => x.IsOpen && x.IsVisible && x.HasSpace);
                 if (r != null) { Enter(r); return; }
-                State = S.Master;
+                State = ClientState.Master;
                 Fire(c => c.OnJoinRandomFailed(32760, "No match found"));
             });
             return true;
@@ -118,7 +118,7 @@ namespace Photon.Pun
             {
                 Rooms.TryGetValue(roomName, out var r);
                 if (r != null && r.IsOpen && r.HasSpace) { Enter(r); return; }
-                State = S.Master;
+                State = ClientState.Master;
                 if (r == null) Fire(c => c.OnJoinRoomFailed(32758, "Game does not exist"));
                 else Fire(c => c.OnJoinRoomFailed(32765, "Game full or closed"));
             });
@@ -127,14 +127,14 @@ namespace Photon.Pun
 
         public static bool LeaveRoom()
         {
-            if (State != S.InRoom) { Debug.Log("LeaveRoom failed: not in a room."); return false; }
-            State = S.Busy;
+            if (State != ClientState.InRoom) { Debug.Log("LeaveRoom failed: not in a room."); return false; }
+            State = ClientState.Busy;
             Engine.Later(() =>
             {
                 Remove(InRoom, Local);
                 InRoom = null;
                 Fire(c => c.OnLeftRoom());
-                Engine.Later(() => { State = S.Master; Fire(c => c.OnConnectedToMaster()); });
+                Engine.Later(() => { State = ClientState.Master; Fire(c => c.OnConnectedToMaster()); });
             });
             return true;
         }
@@ -142,8 +142,8 @@ namespace Photon.Pun
 
     public static class PhotonServer
     {
-        internal enum S { Off, Busy, Master, InRoom }
-        internal static S State;
+        internal enum ClientState { Off, Busy, Master, InRoom }
+        internal static ClientState State;
         internal static Player Local = new Player("", true);
         internal static Room InRoom;
         internal static readonly Dictionary<string, Room> Rooms = new Dictionary<string, Room>();
@@ -152,7 +152,7 @@ namespace Photon.Pun
 
         public static void Reset()
         {
-            State = S.Off;
+            State = ClientState.Off;
             Local = new Player("", true);
             InRoom = null;
             Rooms.Clear();
@@ -163,7 +163,7 @@ namespace Photon.Pun
 
         public static Player OpponentJoins(string nickName, Hashtable properties)
         {
-            if (State != S.InRoom || !InRoom.IsOpen || !InRoom.HasSpace) { Debug.LogError("OpponentJoins failed: the local client is not in an open room with space."); return null; }
+            if (State != ClientState.InRoom || !InRoom.IsOpen || !InRoom.HasSpace) { Debug.LogError("OpponentJoins failed: the local client is not in an open room with space."); return null; }
             var p = new Player(nickName, false) { ActorNumber = InRoom.Next++ };
             if (properties != null) p.SetCustomProperties(properties);
             InRoom.Players.Add(p);
@@ -184,7 +184,7 @@ namespace Photon.Pun
 
         internal static bool OnMaster(string call)
         {
-            if (State == S.Master) { State = S.Busy; return true; }
+            if (State == ClientState.Master) { State = ClientState.Busy; return true; }
             Debug.LogError(call + " failed. Client is " + State + ", not on the master server.");
             return false;
         }
@@ -194,7 +194,7 @@ namespace Photon.Pun
             Local.ActorNumber = r.Next++;
             r.Players.Add(Local);
             InRoom = r;
-            State = S.InRoom;
+            State = ClientState.InRoom;
             Fire(c => c.OnJoinedRoom());
         }
 

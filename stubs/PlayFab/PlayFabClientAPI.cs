@@ -22,7 +22,7 @@ namespace PlayFab
         {
             public string Id, CustomId, Name;
             public Dictionary<string, int> Stats = new Dictionary<string, int>();
-            public Dictionary<string, int> VC = new Dictionary<string, int>(Max);
+            public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>(Max);
             public float Created = Time.time;
             public int Ticks;
         }
@@ -52,7 +52,7 @@ namespace PlayFab
         {
             int t = (int)((Time.time - a.Created) / RechargeSeconds);
             for (; a.Ticks < t; a.Ticks++)
-                foreach (var k in Max.Keys) if (a.VC[k] < Max[k]) a.VC[k]++;
+                foreach (var k in Max.Keys) if (a.VirtualCurrency[k] < Max[k]) a.VirtualCurrency[k]++;
             return (int)Math.Ceiling(a.Created + (t + 1) * RechargeSeconds - Time.time);
         }
     }
@@ -60,11 +60,11 @@ namespace PlayFab
     public static class PlayFabClientAPI
     {
         class Fail : Exception { public Fail(string m) : base(m) { } }
-        static PlayFabTitle.Account S => PlayFabTitle.Session;
+        static PlayFabTitle.Account Session => PlayFabTitle.Session;
 
         static void Run<T>(Func<T> work, Action<T> ok, Action<PlayFabError> err, bool login = true, [CallerMemberName] string api = null) => Engine.Later(() =>
         {
-            string why = string.IsNullOrEmpty(PlayFabSettings.TitleId) ? "TitleId is not set" : login && S == null ? "not logged in" : null;
+            string why = string.IsNullOrEmpty(PlayFabSettings.TitleId) ? "TitleId is not set" : login && Session == null ? "not logged in" : null;
             T r = default;
             if (why == null) try { r = work(); } catch (Fail e) { why = e.Message; }
             if (why == null) ok?.Invoke(r); else err?.Invoke(new PlayFabError { ApiEndpoint = api, ErrorMessage = why });
@@ -85,13 +85,13 @@ namespace PlayFab
             {
                 string n = request.DisplayName;
                 if (n == null || n.Length < 3 || n.Length > 25) throw new Fail("display name must be 3 to 25 characters");
-                if (PlayFabTitle.Accounts.Any(x => x != S && x.Name == n)) throw new Fail("display name " + n + " is not available");
-                S.Name = n;
+                if (PlayFabTitle.Accounts.Any(x => x != Session && x.Name == n)) throw new Fail("display name " + n + " is not available");
+                Session.Name = n;
                 return new UpdateUserTitleDisplayNameResult { DisplayName = n };
             }, resultCallback, errorCallback);
 
         public static void GetPlayerProfile(GetPlayerProfileRequest request, Action<GetPlayerProfileResult> resultCallback, Action<PlayFabError> errorCallback) =>
-            Run(() => new GetPlayerProfileResult { PlayerProfile = new PlayerProfileModel { DisplayName = S.Name } }, resultCallback, errorCallback);
+            Run(() => new GetPlayerProfileResult { PlayerProfile = new PlayerProfileModel { DisplayName = Session.Name } }, resultCallback, errorCallback);
 
         public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback) =>
             Run(() => new GetTitleDataResult { Data = new Dictionary<string, string>(PlayFabTitle.Data) }, resultCallback, errorCallback);
@@ -99,7 +99,7 @@ namespace PlayFab
         public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback) =>
             Run(() =>
             {
-                foreach (var u in request.Statistics) S.Stats[u.StatisticName] = u.Value;
+                foreach (var u in request.Statistics) Session.Stats[u.StatisticName] = u.Value;
                 return new UpdatePlayerStatisticsResult();
             }, resultCallback, errorCallback);
 
@@ -119,10 +119,10 @@ namespace PlayFab
         public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback, Action<PlayFabError> errorCallback) =>
             Run(() =>
             {
-                int s = PlayFabTitle.Recharge(S);
+                int s = PlayFabTitle.Recharge(Session);
                 return new GetUserInventoryResult
                 {
-                    VirtualCurrency = new Dictionary<string, int>(S.VC),
+                    VirtualCurrency = new Dictionary<string, int>(Session.VirtualCurrency),
                     VirtualCurrencyRechargeTimes = PlayFabTitle.Max.ToDictionary(k => k.Key, k => new VirtualCurrencyRechargeTime { SecondsToRecharge = s, RechargeMax = k.Value })
                 };
             }, resultCallback, errorCallback);
@@ -135,10 +135,10 @@ namespace PlayFab
 
         static ModifyUserVirtualCurrencyResult Change(string vc, int d)
         {
-            if (!S.VC.ContainsKey(vc ?? "")) throw new Fail("unknown virtual currency " + vc);
-            PlayFabTitle.Recharge(S);
-            if (S.VC[vc] + d < 0) throw new Fail("insufficient funds: " + vc + " balance " + S.VC[vc]);
-            return new ModifyUserVirtualCurrencyResult { VirtualCurrency = vc, Balance = S.VC[vc] += d, BalanceChange = d };
+            if (!Session.VirtualCurrency.ContainsKey(vc ?? "")) throw new Fail("unknown virtual currency " + vc);
+            PlayFabTitle.Recharge(Session);
+            if (Session.VirtualCurrency[vc] + d < 0) throw new Fail("insufficient funds: " + vc + " balance " + Session.VirtualCurrency[vc]);
+            return new ModifyUserVirtualCurrencyResult { VirtualCurrency = vc, Balance = Session.VirtualCurrency[vc] += d, BalanceChange = d };
         }
     }
 }
