@@ -7,11 +7,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of JOBS.md, each played through scene 0.
+// One test a job, each played through scene 0.
 public class JobTests
 {
     [Fact]
-    public void J01_BootSignsInConnectsAndLoadsBothAds()
+    public void BootSignsInConnectsAndLoadsBothAds()
     {
         Play.Boot();
         Assert.Equal(100, Play.Game.m_GameStatus.m_MMR);
@@ -24,7 +24,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J01_AuthenticatorClosesOnlyForTheTitlesVersion()
+    public void AuthenticatorClosesOnlyForTheTitlesVersion()
     {
         Play.SignIn();
         Assert.False(Play.Active("Authenticator"));
@@ -36,7 +36,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J02_NamingSetsTheNicknameAndRefusesAnEmptyName()
+    public void NamingSetsTheNicknameAndRefusesAnEmptyName()
     {
         Play.Boot();
         Play.Click("OK");
@@ -52,7 +52,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J03_ReturningPlayerTakesTheProfileName()
+    public void ReturningPlayerTakesTheProfileName()
     {
         Play.SignIn();
         PhotonServer.Reset();
@@ -64,7 +64,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J04_EnergyTextsCountDownAndRefreshFromTheInventory()
+    public void EnergyTextsCountDownAndRefreshFromTheInventory()
     {
         Play.SignIn();
         Assert.Equal("Energy : 15/ 15", Play.Text("Energy"));
@@ -82,7 +82,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J05_RankedMatchSpendsEnergyAndHandsOverToABot()
+    public void RankedMatchSpendsEnergyAndHandsOverToABot()
     {
         Play.SignIn();
         Play.Click("Play");
@@ -102,7 +102,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J06_WindsFlyInThePaddleStopsThemAndAHitCostsALife()
+    public void WindsFlyInThePaddleStopsThemAndAHitCostsALife()
     {
         Play.BotMatch();
         Obstacle_Manager l_Obstacles = Obstacle_Manager.m_Instance;
@@ -132,7 +132,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J07_TheBotSendsBoonsMovesAndLosesItsFire()
+    public void TheBotSendsBoonsMovesAndLosesItsFire()
     {
         Play.BotMatch();
         var l_Enemy = Play.Photon.m_PhotonEnemys;
@@ -156,7 +156,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J08_LossCountsSLitDownSavesItAndOffersProtection()
+    public void LossCountsSLitDownSavesItAndOffersProtection()
     {
         Play.BotMatch();
         Play.Lose();
@@ -167,7 +167,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J09_ProtectionVideoRefundsTheLoss()
+    public void ProtectionVideoRefundsTheLoss()
     {
         Play.BotMatch();
         Play.Lose();
@@ -180,7 +180,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_DoubleVideoSpendsATicketAndJoinsTheMatch()
+    public void DoubleVideoSpendsATicketAndJoinsTheMatch()
     {
         Play.BotMatch();
         Play.Lose();
@@ -197,7 +197,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_RetryShowsTheInterstitialAndReloadsSceneZero()
+    public void RetryShowsTheInterstitialAndReloadsSceneZero()
     {
         Play.BotMatch();
         Play.Lose();
@@ -212,7 +212,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_FriendlyRoomIsHiddenHasNoBotAndLeavesSLitAlone()
+    public void FriendlyRoomIsHiddenHasNoBotAndLeavesSLitAlone()
     {
         Play.SignIn();
         Play.Click("Friendly");
@@ -234,7 +234,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_SecondDeviceDrawsTheOpponentAndItsLeavingWins()
+    public void SecondDeviceDrawsTheOpponentAndItsLeavingWins()
     {
         CultureInfo l_Culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
@@ -264,7 +264,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_LeaderboardListsBestFirstWithTheOwnRow()
+    public void LeaderboardListsBestFirstWithTheOwnRow()
     {
         Play.SignIn();
         PlayFabTitle.AddPlayer("Blaze", Scene0.c_Leaderboard, 180);
@@ -281,7 +281,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J15_SoundToggleMutesEverySource()
+    public void SoundToggleMutesEverySource()
     {
         Play.Boot();
         Play.Click("Sound");
@@ -293,7 +293,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J16_SmallUiHelpers()
+    public void SmallUiHelpers()
     {
         Play.Boot();
         Play.Click("Website");
@@ -312,7 +312,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J17_QuittingLateInTheCountdownCostsSLitAndLeaves()
+    public void QuittingLateInTheCountdownCostsSLitAndLeaves()
     {
         Play.SignIn();
         Engine.Quit();
@@ -333,7 +333,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J18_ChannelSelectorShowsItsChannel()
+    public void ChannelSelectorShowsItsChannel()
     {
         Play.Boot();
         Assert.Equal("Global", GameObject.Find("ChannelLabel").GetComponent<Text>().text);
@@ -343,7 +343,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J19_ChatAppIdWarningUntilSet()
+    public void ChatAppIdWarningUntilSet()
     {
         Play.Boot();
         Assert.StartsWith("<Color=Red>WARNING:", GameObject.Find("ChatAppIdText").GetComponent<Text>().text);
